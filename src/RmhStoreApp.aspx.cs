@@ -38,7 +38,7 @@ namespace RMSSDKSamples
 				this.StoreName.Text = "Using " + SelectedStore;
 				this.StoreFiles.DataSource = StoreList;
 				this.StoreFiles.DataBind();	
-				Application.Add ("SelectedStore", SelectedStore);
+				Application["SelectedStore"] = SelectedStore;
 				Span1.InnerHtml = "";
 			}
 		}
@@ -79,8 +79,8 @@ namespace RMSSDKSamples
 				try 
 				{
 					// Extract only the filename from the path of the file. Note: The paramter may or may not contain the full path. (May have only a filename.)
-					if(FileToPublish.Value.LastIndexOf("\\") != -1)
-						fileName = FileToPublish.Value.Substring(FileToPublish.Value.LastIndexOf("\\")+1);
+					if(FileToPublish.Value.LastIndexOfAny(new char[] {'\\', '/'}) != -1)
+						fileName = FileToPublish.Value.Substring(FileToPublish.Value.LastIndexOfAny(new char[] {'\\', '/'})+1);
 					else
 						fileName = FileToPublish.Value;
 							
@@ -175,7 +175,7 @@ namespace RMSSDKSamples
 					}
 					else
 					{
-						DownloadDocName = filepath.Substring(filepath.LastIndexOf("\\")+1, (filepath.LastIndexOf(".")- filepath.LastIndexOf("\\")));
+						DownloadDocName = System.IO.Path.ChangeExtension(filepath.Substring(filepath.LastIndexOf("\\")+1), ".");
 					}
 					DownloadDocName += "rmh";
 				}

@@ -78,6 +78,9 @@ public class SiteTests
 		String copy = File.ReadAllText(StoreFileValue(page, "report.rmh"));
 		Assert.DoesNotContain("Quarterly secret figures", copy);
 		Assert.Contains("host=localhost", copy);
+		// A client may send the name with its folder: only the file name is kept.
+		page = Click("Publish", "reports/q3.htm", "<p>Q3</p>", null, "").Content.ReadAsStringAsync().Result;
+		Assert.NotEqual("", StoreFileValue(page, "q3.rmh"));
 	}
 
 	[Fact]
@@ -88,6 +91,8 @@ public class SiteTests
 		Assert.Contains("filename=memo.rmh", download.Content.Headers.ToString());
 		Assert.Contains("LICENSE issuer=localhost user=ann@example.com", body);
 		Assert.DoesNotContain("Memo for Ann", body);
+		download = Click("PreLicense", "agenda", "<p>Agenda</p>", null, "ann@example.com");
+		Assert.Contains("filename=agenda.rmh", download.Content.Headers.ToString());
 	}
 
 	// A document published without a user, picked as its .rmh copy and pre-licensed: the copy is republished for the user.
