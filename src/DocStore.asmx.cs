@@ -50,7 +50,7 @@ namespace RMSSDKSamples
 			String[] StoreList = new String[m_StoreConfig.Keys.Count];
 			for(int index = 0; index < m_StoreConfig.Keys.Count; index++)
 			{
-				StoreList[index] = m_StoreConfig.Keys[index].ToString();
+				StoreList[index] = m_StoreConfig.Keys[index];
 			}
 			return (StoreList);
 		}
@@ -115,7 +115,7 @@ namespace RMSSDKSamples
 			try
 			{
 				// Read the file content into the content buffer
-				r.Read(byteContent,System.Convert.ToInt32(0),System.Convert.ToInt32(f.Length));
+				r.Read(byteContent,0,System.Convert.ToInt32(f.Length));
 				//Return the byte array of the document
 				return (byteContent);
 			}
