@@ -116,9 +116,7 @@ namespace RMSSDKSamples
 			}
 			else
 			{
-				System.Text.StringBuilder errbuf = new System.Text.StringBuilder();
-				errbuf.Append ("Error: you must enter a file name for publishing.");
-				Span1.InnerHtml = errbuf.ToString();
+				Span1.InnerHtml = "Error: you must enter a file name for publishing.";
 				return;
 			}
 			if(filepath != null)
@@ -147,16 +145,12 @@ namespace RMSSDKSamples
 			}
 			else
 			{
-				System.Text.StringBuilder errbuf = new System.Text.StringBuilder();
-				errbuf.Append ("Error: you must enter a file name or select file from library for Downloading a protected file.");
-				Span1.InnerHtml = errbuf.ToString();
+				Span1.InnerHtml = "Error: you must enter a file name or select file from library for Downloading a protected file.";
 				return;
 			}
 			if( UserEmailId.Text == null || UserEmailId.Text.Length == 0)
 			{  
-				System.Text.StringBuilder errbuf = new System.Text.StringBuilder();
-				errbuf.Append ("Error: you must enter a valid user email Id for Downloading a protected file.");
-				Span1.InnerHtml = errbuf.ToString();
+				Span1.InnerHtml = "Error: you must enter a valid user email Id for Downloading a protected file.";
 				return;
 			}
 			String DownloadDocName = null;
